@@ -93,10 +93,10 @@ namespace MonsterWisp
             backgroundTexture = content.Load<Texture2D>("Menus/MainMenu");
             // The plain texture fills two of the four slots, so the flap cycle runs plain, down,
             // plain, up.
-            butterflies[0] = content.Load<Texture2D>("Butterflies/ButterflyBlue");
-            butterflies[1] = content.Load<Texture2D>("Butterflies/ButterflyBlueWingsDown");
-            butterflies[2] = content.Load<Texture2D>("Butterflies/ButterflyBlue");
-            butterflies[3] = content.Load<Texture2D>("Butterflies/ButterflyBlueWingsUp");
+            butterflies[0] = content.Load<Texture2D>("Butterflies/ButterFlyBlue");
+            butterflies[1] = content.Load<Texture2D>("Butterflies/ButterFlyBlueWingsDown");
+            butterflies[2] = content.Load<Texture2D>("Butterflies/ButterFlyBlue");
+            butterflies[3] = content.Load<Texture2D>("Butterflies/ButterFlyBlueWingsUp");
 
             //Calculates the position of the butterfly landing spots based off of the image size and size of the viewport
             for (int i = 0; i < 8; i++)

@@ -1,0 +1,11 @@
+namespace MonsterWisp
+{
+    static class Program
+    {
+        static void Main()
+        {
+            using (MonsterWispGame game = new MonsterWispGame())
+                game.Run();
+        }
+    }
+}
