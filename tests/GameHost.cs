@@ -1,0 +1,119 @@
+using System.Collections.Concurrent;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using MonsterWisp;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One MonsterWispGame for the whole run, created and driven on one thread of its own, since
+/// MonoGame binds graphics to the first thread that touches it. Tests hand their work to it.
+/// </summary>
+static class GameHost
+{
+    static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+    static MonsterWispGame game;
+
+    static GameHost()
+    {
+        Thread thread = new Thread(() =>
+        {
+            foreach (Action action in work.GetConsumingEnumerable())
+                action();
+        });
+        thread.IsBackground = true;
+        thread.Start();
+    }
+
+    public static void Run(Action<MonsterWispGame> test)
+    {
+        ExceptionDispatchInfo failure = null;
+        using (ManualResetEventSlim done = new ManualResetEventSlim())
+        {
+            work.Add(() =>
+            {
+                try
+                {
+                    if (game == null)
+                    {
+                        game = new MonsterWispGame();
+                        game.RunOneFrame();
+                    }
+                    test(game);
+                }
+                catch (Exception e)
+                {
+                    failure = ExceptionDispatchInfo.Capture(e);
+                }
+                finally
+                {
+                    Keys(game);
+                    done.Set();
+                }
+            });
+            done.Wait();
+        }
+        failure?.Throw();
+    }
+
+    public static ScreenManager Manager(this Game game)
+    {
+        return game.Components.OfType<ScreenManager>().Single();
+    }
+
+    /// <summary>
+    /// Empties the screen stack and adds the given screens.
+    /// </summary>
+    public static ScreenManager Start(this Game game, PlayerIndex? player, params GameScreen[] screens)
+    {
+        ScreenManager manager = game.Manager();
+        foreach (GameScreen screen in manager.GetScreens())
+            manager.RemoveScreen(screen);
+        foreach (GameScreen screen in screens)
+            manager.AddScreen(screen, player);
+        return manager;
+    }
+
+    public static GameScreen Top(this Game game)
+    {
+        return game.Manager().GetScreens().Last();
+    }
+
+    public static void Frames(this Game game, int count)
+    {
+        for (int i = 0; i < count; i++)
+            game.RunOneFrame();
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds, at most the given number.
+    /// </summary>
+    public static bool FramesUntil(this Game game, Func<bool> condition, int most)
+    {
+        for (int i = 0; i < most && !condition(); i++)
+            game.RunOneFrame();
+        return condition();
+    }
+
+    /// <summary>
+    /// Holds the keys down, as the window's keyboard reports them, until the next call.
+    /// </summary>
+    public static void Keys(this Game game, params Keys[] keys)
+    {
+        typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { keys.ToList() });
+    }
+
+    /// <summary>
+    /// One frame with the keys down, then one with them up.
+    /// </summary>
+    public static void Press(this Game game, params Keys[] keys)
+    {
+        game.Keys(keys);
+        game.RunOneFrame();
+        game.Keys();
+        game.RunOneFrame();
+    }
+}
