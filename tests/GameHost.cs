@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using MonsterWisp;
 using Xunit;
@@ -37,6 +38,7 @@ static class GameHost
             {
                 try
                 {
+                    Guide.ShowSignIn(1, false);
                     if (game == null)
                     {
                         game = new MonsterWispGame();
@@ -96,6 +98,26 @@ static class GameHost
         for (int i = 0; i < most && !condition(); i++)
             game.RunOneFrame();
         return condition();
+    }
+
+    public static T Get<T>(this object target, string field)
+    {
+        return (T)FieldOf(target, field).GetValue(target);
+    }
+
+    public static void Set(this object target, string field, object value)
+    {
+        FieldOf(target, field).SetValue(target, value);
+    }
+
+    static FieldInfo FieldOf(object target, string field)
+    {
+        for (Type type = target.GetType(); ; type = type.BaseType)
+        {
+            FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+            if (info != null)
+                return info;
+        }
     }
 
     /// <summary>
