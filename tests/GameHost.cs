@@ -91,6 +91,19 @@ static class GameHost
     }
 
     /// <summary>
+    /// Starts a level as the player sees it, with the goals (and level 1's first tip) dismissed.
+    /// </summary>
+    public static GameplayScreen Play(this Game game, int level)
+    {
+        GameplayScreen gameplay = new GameplayScreen(level);
+        game.Start(PlayerIndex.One, gameplay);
+        game.Frames(1);
+        while (game.Top() != gameplay)
+            game.Press(Microsoft.Xna.Framework.Input.Keys.Space);
+        return gameplay;
+    }
+
+    /// <summary>
     /// Runs frames until the condition holds, at most the given number.
     /// </summary>
     public static bool FramesUntil(this Game game, Func<bool> condition, int most)
