@@ -791,7 +791,7 @@ namespace MonsterWisp
                 for (int fnum = -45; fnum < 46; fnum += 30)
                 {
                     Flower FlowerObj = new Flower();
-                    FlowerObj.Initialize(FlowerStart + new Vector2((float)(rockTextures[0].Width / 2 * Math.Sin(MathHelper.ToRadians(angle + fnum))), (float)(-rockTextures[0].Width / 2 * Math.Cos(MathHelper.ToRadians(angle + fnum)))), MathHelper.ToRadians(angle), reflect, flowercolor, color, i7, colorCode);
+                    FlowerObj.Initialize(FlowerStart + new Vector2((float)(rockTextures[0].Width / 2 * Math.Sin(MathHelper.ToRadians(angle + fnum))), (float)(-rockTextures[0].Width / 2 * Math.Cos(MathHelper.ToRadians(angle + fnum)))), MathHelper.ToRadians(angle), color, flowercolor, reflect, i7, colorCode);
                     flowers.Add(FlowerObj);
                 }
             }
@@ -866,13 +866,12 @@ namespace MonsterWisp
                     foreach (CircleObject bug in bugs)
                     {
                         CircleObject insect = bug;
-                        // Bug frames 0 to 7 are standing and 8 to 10 walking. Standing cycles mod
-                        // 7, so frame 7 is never reached by stepping, and walking cycles within
-                        // 8..10.
+                        // Bug frames 0 to 7 are standing and 8 to 10 walking. Standing cycles
+                        // through all eight, and walking cycles within 8..10.
                         if (insect.Frame < 8)
                         {
                             insect.Frame++;
-                            insect.Frame %= 7;
+                            insect.Frame %= 8;
                         }
                         else
                         {
@@ -1213,7 +1212,7 @@ namespace MonsterWisp
                             // A new bump of 2 to 5 degrees, with its sound, happens only when the
                             // tree has mostly settled, which stops continuous rustling while the
                             // player stays inside it.
-                            if (tree.Direction < 3)
+                            if (Math.Abs(tree.Direction) < 3)
                             {
                                 tree.Direction = random.Next(2, 6);
                                 SoundEffectManager(treeCollision, gameTime);
@@ -1454,7 +1453,7 @@ namespace MonsterWisp
                                     // Dropping all wisps puts each one 45 units from the player at
                                     // slot * 60°. For example, slot 3 lands at 180°, straight
                                     // below the player.
-                                    followers[k1].Position = player.Position + 45 * new Vector2((float)Math.Sin(followers[k1].Direction * Math.PI / 3), (float)Math.Cos(followers[k1].Direction * Math.PI / 3));
+                                    followers[k1].Position = player.Position + 45 * new Vector2((float)Math.Sin(followers[k1].Direction * Math.PI / 3), -(float)Math.Cos(followers[k1].Direction * Math.PI / 3));
                                     followers[k1].Destination = followers[k1].Position;
                                     followers[k1].Direction = 0;
                                     followers[k1].Boundary.Center = followers[k1].Position;

@@ -58,10 +58,10 @@ namespace MonsterWisp
 
             spriteBatch.Begin();
 
-            // MathHelper.Min returns a float, so the divide by 10 is not integer division. Timer 0
+            // MathHelper.Min is given a float, so the divide by 10 is not integer division. Timer 0
             // gives 10 × FontSize, timer 45 gives 5.5 × FontSize, and timer 90 onward gives
             // FontSize.
-            int currSize = (int)(FontSize * (10 - MathHelper.Min(90, timer) / 10));
+            int currSize = (int)(FontSize * (10 - MathHelper.Min(90f, timer) / 10));
             if (showAll) currSize = FontSize;
 
             ScreenManager.DrawString(spriteBatch, "Minimum Wisps to Rescue: " + minWisps.ToString(), new Vector2((viewport.Width - ScreenManager.GetWidth("Minimum Wisps to Rescue: " + minWisps.ToString(), (int)(currSize))) / 2, viewport.Height / 2 - 100), currSize, Color.White);
@@ -69,11 +69,11 @@ namespace MonsterWisp
             // The second goal appears at frame 100 and shrinks over the next 90 frames by the same
             // formula.
             if (showAll) ScreenManager.DrawString(spriteBatch, "Wisps for Extra Star: " + allWisps.ToString(), new Vector2((viewport.Width - ScreenManager.GetWidth("Wisps for Extra Star: " + allWisps.ToString(), FontSize)) / 2, viewport.Height / 2), FontSize, Color.White);
-            else if (timer > 100) ScreenManager.DrawString(spriteBatch, "Wisps for Extra Star: " + allWisps.ToString(), new Vector2((viewport.Width - ScreenManager.GetWidth("Wisps for Extra Star: " + allWisps.ToString(), FontSize * (10 - MathHelper.Min(90, timer - 100) / 10))) / 2, viewport.Height / 2), FontSize * (10 - MathHelper.Min(90, timer - 100) / 10), Color.White);
+            else if (timer > 100) ScreenManager.DrawString(spriteBatch, "Wisps for Extra Star: " + allWisps.ToString(), new Vector2((viewport.Width - ScreenManager.GetWidth("Wisps for Extra Star: " + allWisps.ToString(), FontSize * (10 - MathHelper.Min(90f, timer - 100) / 10))) / 2, viewport.Height / 2), FontSize * (10 - MathHelper.Min(90f, timer - 100) / 10), Color.White);
 
             // The third goal appears at frame 200 and shrinks the same way.
             if (showAll) ScreenManager.DrawString(spriteBatch, "Target Time: " + time.ToString() + " seconds", new Vector2((viewport.Width - ScreenManager.GetWidth("Target Time: " + time.ToString() + " seconds", FontSize)) / 2, viewport.Height / 2 + 100), FontSize, Color.White);
-            else if (timer > 200) ScreenManager.DrawString(spriteBatch, "Target Time: " + time.ToString() + " seconds", new Vector2((viewport.Width - ScreenManager.GetWidth("Target Time: " + time.ToString() + " seconds", FontSize * (10 - MathHelper.Min(90, timer - 200) / 10))) / 2, viewport.Height / 2 + 100), FontSize * (10 - MathHelper.Min(90, timer - 200) / 10), Color.White);
+            else if (timer > 200) ScreenManager.DrawString(spriteBatch, "Target Time: " + time.ToString() + " seconds", new Vector2((viewport.Width - ScreenManager.GetWidth("Target Time: " + time.ToString() + " seconds", FontSize * (10 - MathHelper.Min(90f, timer - 200) / 10))) / 2, viewport.Height / 2 + 100), FontSize * (10 - MathHelper.Min(90f, timer - 200) / 10), Color.White);
 
             spriteBatch.End();
         }

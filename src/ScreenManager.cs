@@ -578,8 +578,8 @@ namespace MonsterWisp
 
         /// <summary>
         /// Returns the pixel width of the text at the given size, with the same size / 128 scale as
-        /// DrawString, so callers can center it. Characters not listed below count as the space
-        /// glyph.
+        /// DrawString, so callers can center it. Characters without a glyph count as the space
+        /// glyph, as DrawString draws them.
         /// </summary>
         public int GetWidth(string message, float size)
         {
@@ -806,6 +806,31 @@ namespace MonsterWisp
                     case "Z":
                         {
                             letter = z;
+                            break;
+                        }
+                    case "+":
+                        {
+                            letter = plus;
+                            break;
+                        }
+                    case "-":
+                        {
+                            letter = minus;
+                            break;
+                        }
+                    case ":":
+                        {
+                            letter = colon;
+                            break;
+                        }
+                    case ">":
+                        {
+                            letter = greaterThan;
+                            break;
+                        }
+                    case "<":
+                        {
+                            letter = lessThan;
                             break;
                         }
                     default:

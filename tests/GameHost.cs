@@ -113,6 +113,16 @@ static class GameHost
         return condition();
     }
 
+    /// <summary>
+    /// Puts a creature somewhere else at once, with its circles.
+    /// </summary>
+    public static void MoveTo(this CircleObject creature, float x, float y)
+    {
+        creature.Position = new Vector2(x, y);
+        creature.Boundary.Center = creature.Position;
+        creature.Boundary2.Center = creature.Position;
+    }
+
     public static T Get<T>(this object target, string field)
     {
         return (T)FieldOf(target, field).GetValue(target);
