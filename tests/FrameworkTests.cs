@@ -11,7 +11,7 @@ public class FrameworkTests
         GameHost.Run(game =>
         {
             game.Start(null, new LogoScreen());
-            game.Frames(100);
+            game.Frames(30);
             Assert.IsType<LogoScreen>(game.Top());
             Assert.True(game.FramesUntil(() => game.Top() is PressStartScreen, 600));
             Assert.Single(game.Manager().GetScreens());

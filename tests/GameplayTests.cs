@@ -147,6 +147,33 @@ public class GameplayTests
     }
 
     [Fact]
+    public void ABugSnatchesTheFirstFollowerAndATrapEatsOne()
+    {
+        GameHost.Run(game =>
+        {
+            GameplayScreen gameplay = PlayWithTrail(game);
+            PickUp(game, gameplay, 384, 1344);
+            PickUp(game, gameplay, 1344, 1700);
+            List<CircleObject> followers = gameplay.Get<List<CircleObject>>("followers");
+            List<Vector2> trail = gameplay.Get<List<Vector2>>("playerTrail");
+            CircleObject red = followers[0], yellow = followers[1];
+
+            CircleObject bug = gameplay.Get<List<CircleObject>>("bugs")[0];
+            trail.AddRange(Enumerable.Repeat(bug.Position, 20));
+            game.Frames(1);
+            Assert.Equal(-100, red.Direction);
+            Assert.Equal(gameplay.Get<CircleObject>("home").Position, bug.Destination);
+            Assert.Equal(1, yellow.Direction);
+
+            CircleObject trap = gameplay.Get<List<CircleObject>>("wispTraps")[0];
+            trail.AddRange(Enumerable.Repeat(trap.Position, 20));
+            game.Frames(1);
+            Assert.DoesNotContain(yellow, followers);
+            Assert.Equal(3, trap.Frame);
+        });
+    }
+
+    [Fact]
     public void TreesTurnSeeThroughAndBumpOnlyOnceTheSwaySettles()
     {
         GameHost.Run(game =>
