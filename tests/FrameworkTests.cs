@@ -41,6 +41,27 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void MainMenuButterflyLandsOnASpotRestsAndFliesOn()
+    {
+        GameHost.Run(game =>
+        {
+            MainMenuScreen menu = new MainMenuScreen();
+            game.Start(PlayerIndex.One, menu);
+            CircleObject butterfly = menu.Get<CircleObject>("butterfly");
+            Vector2[] spots = menu.Get<Vector2[]>("positions");
+            GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+            for (int i = 0; i < 2000 && butterfly.Position != butterfly.Destination; i++)
+                menu.Update(frame, false, false);
+            Assert.Contains(butterfly.Position, spots);
+            Assert.Equal(20, butterfly.isActive);
+            while (butterfly.isActive > 0)
+                menu.Update(frame, false, false);
+            Assert.Contains(butterfly.Destination, spots);
+            Assert.NotEqual(butterfly.Position, butterfly.Destination);
+        });
+    }
+
+    [Fact]
     public void ExitEndsTheGame()
     {
         GameHost.Run(game =>

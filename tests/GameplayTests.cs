@@ -196,6 +196,23 @@ public class GameplayTests
     }
 
     [Fact]
+    public void ZoomStopsAtTheWholeMapAndAtAQuarterCloser()
+    {
+        GameHost.Run(game =>
+        {
+            GameplayScreen gameplay = game.Play(2);
+            game.Keys(Keys.Tab);
+            Assert.True(game.FramesUntil(() => gameplay.Get<float>("scale") == 720 / 2048f / 2, 100));
+            game.Frames(2);
+            Assert.Equal(720 / 2048f / 2, gameplay.Get<float>("scale"));
+            game.Keys(Keys.CapsLock);
+            Assert.True(game.FramesUntil(() => gameplay.Get<float>("scale") == 1.25f, 150));
+            game.Frames(2);
+            Assert.Equal(1.25f, gameplay.Get<float>("scale"));
+        });
+    }
+
+    [Fact]
     public void StandingBugsStepThroughAllEightFrames()
     {
         GameHost.Run(game =>

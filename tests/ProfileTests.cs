@@ -24,6 +24,12 @@ public class ProfileTests
     {
         GameHost.Run(game =>
         {
+            PressStartScreen first = new PressStartScreen();
+            game.Start(null, first);
+            game.Frames(1);
+            game.Press(Keys.Escape);
+            Assert.NotSame(first, Assert.IsType<PressStartScreen>(Assert.Single(game.Manager().GetScreens())));
+
             ScreenManager manager = SignInThroughPressStart(game);
             PlayerSaveDevice device = Assert.Single(game.Components.OfType<PlayerSaveDevice>());
             Assert.Same(device, manager.saveDevice);

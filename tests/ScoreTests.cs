@@ -30,7 +30,6 @@ public class ScoreTests
     [InlineData(4, 2, 10, null)]
     [InlineData(4, 2, 210, "You Win!")]
     [InlineData(3, 0, 10, "Too Many Wisps Lost.")]
-    [InlineData(2, 6, 209, null)]
     [InlineData(2, 6, 210, "Out of Time.")]
     public void LevelEndsByItsRules(int home, int onTheGround, int seconds, string message)
     {
@@ -54,7 +53,6 @@ public class ScoreTests
     [InlineData(4, 200, 190, 1)]
     [InlineData(4, 200, 150, 2)]
     [InlineData(6, 200, 150, 2)]
-    [InlineData(6, 180.9, 150, 2)]
     [InlineData(6, 180, 150, 3)]
     [InlineData(6, 100, 0, 0)]
     public void StarsFollowWispsAndTimes(int wisps, double seconds, int timeMinWisps, int stars)

@@ -67,6 +67,19 @@ public class ScreenTests
     }
 
     [Fact]
+    public void UnpluggingThePadPauses()
+    {
+        GameHost.Run(game =>
+        {
+            GameplayScreen gameplay = game.Play(2);
+            InputState input = new InputState();
+            input.GamePadWasConnected[0] = true;
+            gameplay.HandleInput(input, new GameTime());
+            Assert.IsType<PauseMenuScreen>(game.Top());
+        });
+    }
+
+    [Fact]
     public void PauseMenuResumesOnCancel()
     {
         GameHost.Run(game =>
