@@ -19,6 +19,9 @@ public class GameplayTests
             Assert.True(player.Position.Y < start.Y - 250);
             while (game.Top() != gameplay)
                 game.Press(Keys.Space);
+            // A step closer, since the wisp bobs about where it was first touched.
+            game.Keys(Keys.Up);
+            game.Frames(2);
             game.Press(Keys.Space);
             CircleObject follower = Assert.Single(gameplay.Get<List<CircleObject>>("followers"));
             Assert.Equal(Color.Red, follower.Color);
