@@ -1281,9 +1281,10 @@ namespace MonsterWisp
                         // Follower slot n sits 14 + 8*(n - 1) entries back on the trail. With 100
                         // entries, slot 1 uses entry 86 and slot 3 uses entry 70. The trail only
                         // grows when the player moves, so the followers keep their spacing and
-                        // stop when the player stops.
+                        // stop when the player stops. A trail shorter than that gives its first
+                        // entry.
                         int number = playerTrail.Count - 14 - 8 * ((int)wisp.Direction - 1);
-                        wisp.Position = playerTrail[number];
+                        wisp.Position = playerTrail[Math.Max(0, number)];
                         wisp.Boundary.Center = wisp.Position;
                         wisp.Boundary2.Center = wisp.Position;
                     }

@@ -79,6 +79,14 @@ namespace MonsterWisp
         }
 
         /// <summary>
+        /// unload the sound content of the options menu.
+        /// </summary>
+        public override void UnloadContent()
+        {
+            content.Unload();
+        }
+
+        /// <summary>
         /// Responds to user input, changing the selected entry and accepting
         /// or cancelling the menu.
         /// </summary>

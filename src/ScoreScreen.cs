@@ -161,6 +161,11 @@ namespace MonsterWisp
                         selectedEntry = 0;
                     soundChange.Play(MediaPlayer.Volume, .5f - (.2f * selectedEntry), 0);
                 }
+                //for some reason, if all Stars aren't earned, the cursor
+                //gets stuck in an infinite scroll and crashes. This solves that,
+                //and comes before Select so the greyed entry is never chosen.
+                if (selectedEntry == 0 && (stars < 1 || level == 25))
+                    selectedEntry = 1;
                 PlayerIndex playerIndex;
                 if (input.IsMenuSelect(ControllingPlayer, out playerIndex))
                 {
@@ -171,10 +176,6 @@ namespace MonsterWisp
                 {
                     QuitGameMenuEntrySelected(this, null);
                 }
-                //for some reason, if all Stars aren't earned, the cursor
-                //gets stuck in an infinite scroll and crashes. This solves that.
-                if (selectedEntry == 0 && (stars < 1 || level == 25))
-                    selectedEntry = 1;
             }            
         }
 

@@ -34,6 +34,18 @@ public class GameplayTests
     }
 
     [Fact]
+    public void AWispPickedUpBeforeTheTrailIsLongWaitsAtItsStart()
+    {
+        GameHost.Run(game =>
+        {
+            GameplayScreen gameplay = game.Play(2);
+            Vector2 start = gameplay.Get<CircleObject>("player").Position;
+            PickUp(game, gameplay, 384, 1344);
+            Assert.Equal(start, Assert.Single(gameplay.Get<List<CircleObject>>("followers")).Position);
+        });
+    }
+
+    [Fact]
     public void LevelOneDataBuildsTheWholeMaze()
     {
         GameHost.Run(game =>

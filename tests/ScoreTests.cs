@@ -102,6 +102,13 @@ public class ScoreTests
             Assert.Equal("Congratulations! You WIN!", score.Get<string>("message"));
             game.Frames(25);
             Assert.Equal(1, score.Get<int>("selectedEntry"));
+            // Select on the first update that takes input replays the level, not the greyed next one.
+            score = new ScoreScreen(3, TimeSpan.FromSeconds(100), 2, 180, 4, 6, "Too Many Wisps Lost.", 0);
+            game.Start(PlayerIndex.One, score);
+            score.Set("counter", 20);
+            game.Press(Keys.Enter);
+            Assert.True(game.FramesUntil(() => game.Manager().GetScreens().Any(s => s is GameplayScreen), 10));
+            Assert.Equal(3, game.Manager().GetScreens().OfType<GameplayScreen>().Single().level);
         });
     }
 
