@@ -62,7 +62,7 @@ namespace MonsterWisp
             // switching; Frame wraps 0, 1, 2.
             if (Count > 30)
             {
-                Frame = ++Frame % 3;
+                Frame = (Frame + 1) % 3;
                 Count = 0;
             }
 

@@ -99,7 +99,7 @@ namespace MonsterWisp
             {
                 //If flower is closing and has not reached the last frame continue to animate
                 if (Frame < 8 && IsClosed)
-                    Frame = ++Frame % 9;
+                    Frame = (Frame + 1) % 9;
 
                 //If flower is opening and has not reached the first frame continue to animate
                 if (Frame > 0 && !IsClosed)

@@ -854,7 +854,7 @@ namespace MonsterWisp
                         Tree.Direction = (Math.Abs(Tree.Direction) - random.Next(2)) * -Math.Sign(Tree.Direction);
                     }
 
-                    player.Frame = (player.Frame += 1) % player.numberFrames;
+                    player.Frame = (player.Frame + 1) % player.numberFrames;
 
                     foreach (CircleObject butterfly in butterflies)
                     {
@@ -865,28 +865,27 @@ namespace MonsterWisp
 
                     foreach (CircleObject bug in bugs)
                     {
-                        CircleObject insect = bug;
                         // Bug frames 0 to 7 are standing and 8 to 10 walking. Standing cycles
                         // through all eight, and walking cycles within 8..10.
-                        if (insect.Frame < 8)
+                        if (bug.Frame < 8)
                         {
-                            insect.Frame++;
-                            insect.Frame %= 8;
+                            bug.Frame++;
+                            bug.Frame %= 8;
                         }
                         else
                         {
-                            insect.Frame++;
-                            insect.Frame = (insect.Frame - 8) % 3 + 8;
+                            bug.Frame++;
+                            bug.Frame = (bug.Frame - 8) % 3 + 8;
                         }
-                        if (insect.isActive > 0)
-                            insect.isActive--;
+                        if (bug.isActive > 0)
+                            bug.isActive--;
                         // Once isActive has counted down to 0, a walking bug returns to standing
                         // frame 0.
-                        if (insect.isActive == 0)
-                            if (insect.Frame > 7)
-                                insect.Frame = 0;
+                        if (bug.isActive == 0)
+                            if (bug.Frame > 7)
+                                bug.Frame = 0;
                     }
-                    wispSelect.Frame = (wispSelect.Frame += 1) % 2;
+                    wispSelect.Frame = (wispSelect.Frame + 1) % 2;
                     elapsedTime1 = 0;
                 }
 
@@ -929,9 +928,8 @@ namespace MonsterWisp
                 // chew on to 11, which wraps to 0; frames 1 and 2 step back toward 0 while idle.
                 if (elapsedTime4 > 1000f)
                 {
-                    foreach (CircleObject wispTrap in wispTraps)
+                    foreach (CircleObject trap in wispTraps)
                     {
-                        CircleObject trap = wispTrap;
                         if (trap.Frame == 1 && trap.isActive == 1)
                             trap.Frame = 2;
                         if (trap.Frame > 2)
@@ -966,9 +964,8 @@ namespace MonsterWisp
 
 
                 #region Bug Behavior
-                foreach (CircleObject wispbug in bugs)
+                foreach (CircleObject bug in bugs)
                 {
-                    CircleObject bug = wispbug;
                     bug.Update(gameTime);
                 }
                 #endregion
@@ -1018,9 +1015,8 @@ namespace MonsterWisp
                 #endregion
 
                 #region WispTrap Behavior
-                foreach (CircleObject wispTrap in wispTraps)
+                foreach (CircleObject trap in wispTraps)
                 {
-                    CircleObject trap = wispTrap;
                     if (trap.isActive == 0)
                     {
                         // An idle trap moves one unit per frame along the anchor-to-trap direction
@@ -1193,7 +1189,7 @@ namespace MonsterWisp
                         // Push the player out along the line between centres by the overlap depth.
                         // Normalize would fail if the centres coincided exactly.
                         Vector2 overlap = -rock.Boundary.Center + player.Boundary.Center;
-                        float difference = player.Boundary.Radius + rock.Boundary.Radius - (float)overlap.Length();
+                        float difference = player.Boundary.Radius + rock.Boundary.Radius - overlap.Length();
                         overlap.Normalize();
                         overlap = difference * overlap;
                         player.Position += overlap;
@@ -1229,7 +1225,7 @@ namespace MonsterWisp
                     if (player.Boundary.Collides(F.tipBoundingCircle))
                     {
                         Vector2 overlap = -F.tipBoundingCircle.Center + player.Boundary.Center;
-                        float difference = player.Boundary.Radius + F.tipBoundingCircle.Radius - (float)overlap.Length();
+                        float difference = player.Boundary.Radius + F.tipBoundingCircle.Radius - overlap.Length();
                         overlap.Normalize();
                         overlap = difference * overlap;
                         player.Position += overlap;
@@ -1569,7 +1565,7 @@ namespace MonsterWisp
                             if (rock.Boundary.Collides(bugs[bugnum].Boundary2))
                             {
                                 Vector2 overlap = -rock.Boundary.Center + bugs[bugnum].Boundary2.Center;
-                                float difference = bugs[bugnum].Boundary2.Radius + rock.Boundary.Radius - (float)overlap.Length();
+                                float difference = bugs[bugnum].Boundary2.Radius + rock.Boundary.Radius - overlap.Length();
                                 overlap.Normalize();
                                 overlap = difference * overlap;
                                 bugs[bugnum].Position += overlap;
@@ -1625,9 +1621,8 @@ namespace MonsterWisp
                     }
 
                     //Wisp Trap AI
-                    foreach (CircleObject wispTrap in wispTraps)
+                    foreach (CircleObject trap in wispTraps)
                     {
-                        CircleObject trap = wispTrap;
                         BoundingCircle bc = new BoundingCircle();
                         // The trap wakes when the first follower's trail point comes within 50 +
                         // the trap radius (200). It sleeps again as soon as that point leaves.
@@ -1824,7 +1819,7 @@ namespace MonsterWisp
 
                         if (textBox != null)
                         {
-                            TipBoxes.Add(textBox.Name.ToString().Trim());
+                            TipBoxes.Add(textBox.Name.Trim());
                             ScreenManager.AddScreen(new TipBoxScreen(textBox), ControllingPlayer);
                         }
                     }
@@ -1946,9 +1941,8 @@ namespace MonsterWisp
             foreach (CircleObject rock in rocks)
             {
                 //Rock shadows first
-                CircleObject rock1 = rock;
 
-                spriteBatch.Draw(leaves, ScaleVector(rock1.Position), null, Color.White, 0,
+                spriteBatch.Draw(leaves, ScaleVector(rock.Position), null, Color.White, 0,
                     new Vector2(leaves.Width / 2, leaves.Height / 2), scale, SpriteEffects.None, 0f);
             }
             #endregion
@@ -1956,9 +1950,8 @@ namespace MonsterWisp
             foreach (CircleObject rock in rocks)
             {
                 //Then the rocks themselves
-                CircleObject rock1 = rock;
-                spriteBatch.Draw(rock1.objectTexture[0], ScaleVector(rock1.Position), null, rock1.Color, 0,
-                new Vector2(rock1.Radius, rock1.Radius), scale, SpriteEffects.None, 0f);
+                spriteBatch.Draw(rock.objectTexture[0], ScaleVector(rock.Position), null, rock.Color, 0,
+                new Vector2(rock.Radius, rock.Radius), scale, SpriteEffects.None, 0f);
             }
             #endregion
             spriteBatch.Draw(home.objectTexture[home.Frame], ScaleVector(home.Position), null, home.Color, 0, new Vector2(home.Radius, home.Radius), scale, SpriteEffects.None, 1f);
@@ -1972,23 +1965,21 @@ namespace MonsterWisp
             foreach (CircleObject rescue in rescuees)
             {
                 // Rescuee shadows 
-                CircleObject rescue1 = rescue;
-                spriteBatch.Draw(rescue1.objectTexture[0], ScaleVector(rescue1.Position + shadow), null, Color.Black, 0,
+                spriteBatch.Draw(rescue.objectTexture[0], ScaleVector(rescue.Position + shadow), null, Color.Black, 0,
                 new Vector2(32, 32), scale, SpriteEffects.None, 0f);
-                if (rescue1.Boundary.Collides(player.Boundary))
-                    spriteBatch.Draw(rescue1.objectTexture[0], ScaleVector(rescue1.Position), null, Color.White, 0, new Vector2(32, 32), scale * 1.4f, SpriteEffects.None, 0f);
+                if (rescue.Boundary.Collides(player.Boundary))
+                    spriteBatch.Draw(rescue.objectTexture[0], ScaleVector(rescue.Position), null, Color.White, 0, new Vector2(32, 32), scale * 1.4f, SpriteEffects.None, 0f);
 
-                spriteBatch.Draw(rescue1.objectTexture[0], ScaleVector(rescue1.Position), null, rescue1.Color, 0,
+                spriteBatch.Draw(rescue.objectTexture[0], ScaleVector(rescue.Position), null, rescue.Color, 0,
                 new Vector2(32, 32), scale, SpriteEffects.None, 0f);
             }
             foreach (CircleObject follower in followers)
             {
                 // Follower Shadows
-                CircleObject follower1 = follower;
-                spriteBatch.Draw(follower1.objectTexture[0], ScaleVector(follower1.Position + shadow), null, Color.Black, 0,
+                spriteBatch.Draw(follower.objectTexture[0], ScaleVector(follower.Position + shadow), null, Color.Black, 0,
                 new Vector2(32, 32), scale, SpriteEffects.None, 0f);
 
-                spriteBatch.Draw(follower1.objectTexture[0], ScaleVector(follower1.Position), null, follower1.Color, 0,
+                spriteBatch.Draw(follower.objectTexture[0], ScaleVector(follower.Position), null, follower.Color, 0,
                 new Vector2(32, 32), scale, SpriteEffects.None, 0f);
             }
             #endregion
@@ -2121,8 +2112,7 @@ namespace MonsterWisp
         /// </summary>
         public Vector2 ScaleVector(Vector2 old)
         {
-            Vector2 New = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, ScreenManager.GraphicsDevice.Viewport.Height / 2) - scale * (player.Position - old);
-            return New;
+            return new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, ScreenManager.GraphicsDevice.Viewport.Height / 2) - scale * (player.Position - old);
         }
         #endregion
     }

@@ -64,7 +64,7 @@ namespace MonsterWisp
             int currSize = (int)(FontSize * (10 - MathHelper.Min(90f, timer) / 10));
             if (showAll) currSize = FontSize;
 
-            ScreenManager.DrawString(spriteBatch, "Minimum Wisps to Rescue: " + minWisps.ToString(), new Vector2((viewport.Width - ScreenManager.GetWidth("Minimum Wisps to Rescue: " + minWisps.ToString(), (int)(currSize))) / 2, viewport.Height / 2 - 100), currSize, Color.White);
+            ScreenManager.DrawString(spriteBatch, "Minimum Wisps to Rescue: " + minWisps.ToString(), new Vector2((viewport.Width - ScreenManager.GetWidth("Minimum Wisps to Rescue: " + minWisps.ToString(), currSize)) / 2, viewport.Height / 2 - 100), currSize, Color.White);
 
             // The second goal appears at frame 100 and shrinks over the next 90 frames by the same
             // formula.

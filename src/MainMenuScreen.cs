@@ -104,8 +104,8 @@ namespace MonsterWisp
                 // The background is stretched over the whole viewport, so spots scale by the
                 // viewport/texture ratio. For example, on a 1920 px wide background and a 1280 px
                 // viewport, X 862 becomes about 574.7.
-                positions[i].X = positions[i].X * ((float)ScreenManager.GraphicsDevice.Viewport.Width / (float)backgroundTexture.Width);
-                positions[i].Y = positions[i].Y * ((float)ScreenManager.GraphicsDevice.Viewport.Height / (float)backgroundTexture.Height);
+                positions[i].X = positions[i].X * ((float)ScreenManager.GraphicsDevice.Viewport.Width / backgroundTexture.Width);
+                positions[i].Y = positions[i].Y * ((float)ScreenManager.GraphicsDevice.Viewport.Height / backgroundTexture.Height);
             }
 
             // The butterfly starts 300 px beyond the right edge at y 300 and flies in toward a

@@ -211,9 +211,8 @@ namespace MonsterWisp
         {
             // Song is at least -2 here, so adding 6 once is enough.
             if (ScreenManager.Song < 0) ScreenManager.Song += 6; //4=Random Song - picks one of 0-3, 5=No music
-            // The increment is stored in Song before the modulo, and the modulo result is then
-            // stored again, giving 0-5.
-            ScreenManager.Song = (ScreenManager.Song += 1) % 6;
+            // One step forward, wrapping to 0-5.
+            ScreenManager.Song = (ScreenManager.Song + 1) % 6;
             // A different MenuEntry object takes row 0. It has no layout yet, so its position is
             // set here: centred horizontally on the first row at a third of the screen height.
             MenuEntries.RemoveAt(0);
@@ -226,19 +225,19 @@ namespace MonsterWisp
                 MediaPlayer.Stop();
                 MediaPlayer.IsRepeating = true;
                 int songSelect = ScreenManager.Song;
-                Song songSelect2 = ScreenManager.song1;
+                Song song = ScreenManager.song1;
                 // Next(0, 4) returns 0-3, so Random Song always plays one of the four fixed songs.
                 if (songSelect == 4)
                     songSelect = random.Next(0, 4);
                 if (songSelect == 1)
-                    songSelect2 = ScreenManager.song2;
+                    song = ScreenManager.song2;
                 if (songSelect == 2)
-                    songSelect2 = ScreenManager.song3;
+                    song = ScreenManager.song3;
                 if (songSelect == 3)
-                    songSelect2 = ScreenManager.song4;
+                    song = ScreenManager.song4;
                 // Only Song 5 reaches this point with nothing played, leaving the music stopped.
                 if (songSelect < 5)
-                    MediaPlayer.Play(songSelect2);
+                    MediaPlayer.Play(song);
 
             }
             catch

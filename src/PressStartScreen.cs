@@ -138,7 +138,7 @@ namespace MonsterWisp
             {
                 // If the Guide closed with no one signed in, the screen replaces itself with a new
                 // copy, which resets Continue.
-                if (SignedInGamer.SignedInGamers[(PlayerIndex)playerIndex] == null)
+                if (SignedInGamer.SignedInGamers[playerIndex] == null)
                 {
                     ScreenManager.AddScreen(new PressStartScreen(), null);
                     ExitScreen();
