@@ -163,7 +163,7 @@ namespace MonsterWisp
         }
 
         /// <summary>
-        /// no draw method is necessary because draw is activated in the MonsterWispGameplayScreen and because mulitple similar filtered flower
+        /// no draw method is necessary because draw is activated in the GameplayScreen and because mulitple similar filtered flower
         /// are present in the list, cannot do point to point correlation.
         /// </summary>
         public void Draw()

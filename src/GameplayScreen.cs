@@ -74,14 +74,14 @@ namespace MonsterWisp
 
         List<Vector2> playerTrail;
 
-        int elapsedTime1;
-        int elapsedTime2;
-        int elapsedTime3;
-        int elapsedTime4;
-        int elapsedTime5;
+        int frameElapsedTime;
+        int sprayElapsedTime;
+        int rippleElapsedTime;
+        int trapElapsedTime;
+        int bobElapsedTime;
         float scale;
         public int level;
-        bool buttonPressed4;
+        bool mixButtonPressed;
         Texture2D WispIndicator;
         Texture2D WispIndicatorFill;
 
@@ -151,7 +151,7 @@ namespace MonsterWisp
 
             this.level = level;
 
-            buttonPressed4 = false;
+            mixButtonPressed = false;
 
             SoundEffects = new List<SoundFX>();
 
@@ -758,7 +758,7 @@ namespace MonsterWisp
                 bool reflect = Convert.ToSingle(flowerMaze.Substring(i7 + 11, 1)) == 1;
                 Color flowercolor;
                 string colorCode = flowerMaze.Substring(i7 + 12, 3);
-                bool color = Convert.ToBoolean(Convert.ToInt16(flowerMaze.Substring(i7 + 15, 1)));
+                bool closed = Convert.ToBoolean(Convert.ToInt16(flowerMaze.Substring(i7 + 15, 1)));
 
                 switch (colorCode)
                 {
@@ -791,7 +791,7 @@ namespace MonsterWisp
                 for (int fnum = -45; fnum < 46; fnum += 30)
                 {
                     Flower FlowerObj = new Flower();
-                    FlowerObj.Initialize(FlowerStart + new Vector2((float)(rockTextures[0].Width / 2 * Math.Sin(MathHelper.ToRadians(angle + fnum))), (float)(-rockTextures[0].Width / 2 * Math.Cos(MathHelper.ToRadians(angle + fnum)))), MathHelper.ToRadians(angle), color, flowercolor, reflect, i7, colorCode);
+                    FlowerObj.Initialize(FlowerStart + new Vector2((float)(rockTextures[0].Width / 2 * Math.Sin(MathHelper.ToRadians(angle + fnum))), (float)(-rockTextures[0].Width / 2 * Math.Cos(MathHelper.ToRadians(angle + fnum)))), MathHelper.ToRadians(angle), closed, flowercolor, reflect, i7, colorCode);
                     flowers.Add(FlowerObj);
                 }
             }
@@ -837,15 +837,15 @@ namespace MonsterWisp
             {
                 #region Collect Gametime Data
                 time += gameTime.ElapsedGameTime;
-                elapsedTime1 += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
-                elapsedTime2 += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
-                elapsedTime3 += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
-                elapsedTime4 += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
-                elapsedTime5 += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+                frameElapsedTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+                sprayElapsedTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+                rippleElapsedTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+                trapElapsedTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+                bobElapsedTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
                 #endregion
 
                 #region Update Frames and Activity Levels
-                if (elapsedTime1 > 250f)
+                if (frameElapsedTime > 250f)
                 {
                     foreach (CircleObject Tree in trees)
                     {
@@ -886,10 +886,10 @@ namespace MonsterWisp
                                 bug.Frame = 0;
                     }
                     wispSelect.Frame = (wispSelect.Frame + 1) % 2;
-                    elapsedTime1 = 0;
+                    frameElapsedTime = 0;
                 }
 
-                if (elapsedTime2 > 100f)
+                if (sprayElapsedTime > 100f)
                 {
                     if (homeSpray.isActive > 0)
                         homeSpray.Frame += 1;
@@ -910,10 +910,10 @@ namespace MonsterWisp
                             homeSpray.isActive = 1;
                         }
                     }
-                    elapsedTime2 = 0;
+                    sprayElapsedTime = 0;
                 }
 
-                if (elapsedTime3 > 200f)
+                if (rippleElapsedTime > 200f)
                 {
                     // Home frame 0 is still water. A delivered wisp sets it to 1, which plays the
                     // ripple frames 1 to 4 and then returns to 0.
@@ -921,12 +921,12 @@ namespace MonsterWisp
                         home.Frame += 1;
                     if (home.Frame > 4)
                         home.Frame = 0;
-                    elapsedTime3 = 0;
+                    rippleElapsedTime = 0;
                 }
 
                 // Trap frames tick every second. Frame 1 goes to 2 while alert; frames 3 to 10
                 // chew on to 11, which wraps to 0; frames 1 and 2 step back toward 0 while idle.
-                if (elapsedTime4 > 1000f)
+                if (trapElapsedTime > 1000f)
                 {
                     foreach (CircleObject trap in wispTraps)
                     {
@@ -939,7 +939,7 @@ namespace MonsterWisp
                         if (trap.Frame > 0 && trap.Frame < 3 && trap.isActive == 0)
                             trap.Frame--;
                     }
-                    elapsedTime4 = 0;
+                    trapElapsedTime = 0;
                 }
                 foreach (CircleObject rescue in rescuees)
                 {
@@ -950,15 +950,15 @@ namespace MonsterWisp
                         // A wisp on the ground bobs on an ellipse 6 wide and 3 high around its
                         // Destination. X has an 8 s period and Y a 4 s period, matching the 8000
                         // ms reset below.
-                        rescue.Position.X = rescue.Destination.X - 6f * (float)Math.Cos(elapsedTime5 * 2 * Math.PI / 8000);
-                        rescue.Position.Y = rescue.Destination.Y + 3f * (float)Math.Sin(elapsedTime5 * 2 * Math.PI / 4000);
+                        rescue.Position.X = rescue.Destination.X - 6f * (float)Math.Cos(bobElapsedTime * 2 * Math.PI / 8000);
+                        rescue.Position.Y = rescue.Destination.Y + 3f * (float)Math.Sin(bobElapsedTime * 2 * Math.PI / 4000);
                         rescue.Boundary.Center = rescue.Position;
                         rescue.Boundary2.Center = rescue.Position;
                     }
                 }
-                if (elapsedTime5 > 8000)
+                if (bobElapsedTime > 8000)
                 {
-                    elapsedTime5 = 0;
+                    bobElapsedTime = 0;
                 }
                 #endregion
 
@@ -1248,15 +1248,15 @@ namespace MonsterWisp
 
                 for (int i = rescuees.Count - 1; i >= 0; i--)
                 {
-                    // Only resting wisps (Direction 0) can be picked up. !buttonPressed4 stops the
+                    // Only resting wisps (Direction 0) can be picked up. !mixButtonPressed stops the
                     // same press that just mixed a colour from also grabbing a wisp.
                     if (player.Boundary.Collides(rescuees[i].Boundary) && rescuees[i].Direction == 0)
-                        if ((input.IsNewButtonPress(Buttons.A, ControllingPlayer, out playerIndex) || input.IsNewKeyPress(Keys.Space, ControllingPlayer, out playerIndex)) && !buttonPressed4)
+                        if ((input.IsNewButtonPress(Buttons.A, ControllingPlayer, out playerIndex) || input.IsNewKeyPress(Keys.Space, ControllingPlayer, out playerIndex)) && !mixButtonPressed)
                         {
                             int maxNumber = 0;
-                            foreach (CircleObject i1 in followers)
+                            foreach (CircleObject follower in followers)
                             {
-                                if (i1.Direction > maxNumber) maxNumber = (int)i1.Direction;
+                                if (follower.Direction > maxNumber) maxNumber = (int)follower.Direction;
                             }
 
                             // At most six followers. The new one takes the slot after the highest
@@ -1285,13 +1285,13 @@ namespace MonsterWisp
                         wisp.Boundary2.Center = wisp.Position;
                     }
                 }
-                // buttonPressed4 stays true for as long as presses keep arriving and is cleared on
+                // mixButtonPressed stays true for as long as presses keep arriving and is cleared on
                 // the first frame without one.
                 if (input.IsNewButtonPress(Buttons.A, ControllingPlayer, out playerIndex) || input.IsNewKeyPress(Keys.Space, ControllingPlayer, out playerIndex))
                     {
                         if (wispSelect.isActive > 0 && !WispGoingHome)
                         {
-                            if (!buttonPressed4)
+                            if (!mixButtonPressed)
                             {
                                 int number = 0;
                                 int numWisps = 0;
@@ -1432,12 +1432,12 @@ namespace MonsterWisp
                                         }
                                     }
                                 }
-                                buttonPressed4 = true;
+                                mixButtonPressed = true;
                             }
                         }
                     }
                     else
-                        buttonPressed4 = false;
+                        mixButtonPressed = false;
 
                     if (input.IsNewButtonPress(Buttons.B, ControllingPlayer, out playerIndex) || input.IsNewKeyPress(Keys.Enter, ControllingPlayer, out playerIndex))
                     {
@@ -1676,11 +1676,11 @@ namespace MonsterWisp
                         {
                             rescuee.Direction = 0;
                             rescuee.Destination = home.Position;
-                            Vector2 RTD = rescuee.Destination - rescuee.Position;
-                            if (RTD.Length() > 4)
+                            Vector2 toHome = rescuee.Destination - rescuee.Position;
+                            if (toHome.Length() > 4)
                             {
-                                RTD.Normalize();
-                                rescuee.Position += 4 * RTD;
+                                toHome.Normalize();
+                                rescuee.Position += 4 * toHome;
                                 WispGoingHome = true;
                             }
                             else
@@ -1897,26 +1897,26 @@ namespace MonsterWisp
         /// </summary>
         public int CapturedWisp(int Direction, CircleObject Collider)
         {
-            int isFree = 100;
+            int index = 100;
             for (int k1 = 0; k1 < followers.Count; k1++)
             {
                 if (followers[k1].Direction == Direction && followers[k1].Boundary.Collides(Collider.Boundary))
-                    isFree = k1;
+                    index = k1;
             }
-            return isFree;
+            return index;
         }
         /// <summary>
         /// Checks if the player is leading any wisp
         /// </summary>
         public bool CapturedWisp()
         {
-            bool isFree = false;
+            bool isLeading = false;
             for (int k1 = 0; k1 < followers.Count; k1++)
             {
                 if (followers[k1].Direction > 0)
-                    isFree = true;
+                    isLeading = true;
             }
-            return isFree;
+            return isLeading;
         }
 
         #region Draw

@@ -45,9 +45,9 @@ namespace MonsterWisp
 
             playGameMenuEntry.Selected += PlayGameMenuEntrySelected;
             instructionsMenuEntry.Selected += InstructionsMenuEntrySelected;
-            optionsMenuEntry.Selected += musicMenuEntrySelected;
+            optionsMenuEntry.Selected += OptionsMenuEntrySelected;
             creditsMenuEntry.Selected += CreditsMenuEntrySelected;
-            exitMenuEntry.Selected += ShowMarketplace;
+            exitMenuEntry.Selected += ExitMenuEntrySelected;
 
             // Entries are laid out top to bottom in the order they are added here.
             MenuEntries.Add(playGameMenuEntry);
@@ -169,14 +169,14 @@ namespace MonsterWisp
             ScreenManager.AddScreen(new CreditsScreen(), ControllingPlayer);
         }
 
-        void musicMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void OptionsMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             ScreenManager.AddScreen(new MusicMenuScreen(), ControllingPlayer);
         }
         /// <summary>
         /// Event handler for when the Exit menu entry is selected; quits the game.
         /// </summary>
-        void ShowMarketplace(object sender, PlayerIndexEventArgs e)
+        void ExitMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {  
             ScreenManager.Game.Exit();
         }

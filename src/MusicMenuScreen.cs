@@ -17,16 +17,16 @@ namespace MonsterWisp
         private MenuEntry[] Songs;
         private MenuEntry effectsOnEntry;
         private MenuEntry effectsOffEntry;
-        private MenuEntry resumeGameMenuEntry;
+        private MenuEntry backMenuEntry;
         private MenuEntry volumeEntry;
 
         /// <summary>
-        /// Count consecutive updates that Right (buttonCount) or Left (buttonCount2) is held on the
+        /// Count consecutive updates that Right (rightHeldCount) or Left (leftHeldCount) is held on the
         /// volume row. They drive the auto-repeat below and reset to 0 as soon as the key is
         /// released or another row is selected.
         /// </summary>
-        int buttonCount = 0;
-        int buttonCount2 = 0;
+        int rightHeldCount = 0;
+        int leftHeldCount = 0;
 
         System.Random random;
 
@@ -35,7 +35,7 @@ namespace MonsterWisp
 
         public MusicMenuScreen() : base()
         {
-            resumeGameMenuEntry = new MenuEntry("Back");
+            backMenuEntry = new MenuEntry("Back");
             // The index into Songs is the value kept in ScreenManager.Song. 0-3 are fixed songs, 4
             // picks one of them at random and 5 plays nothing. LoadContent reads
             // Songs[ScreenManager.Song], so Song must stay in 0-5.
@@ -50,7 +50,7 @@ namespace MonsterWisp
             effectsOffEntry = new MenuEntry("<- Sound FX OFF");
             volumeEntry = new MenuEntry("- Volume +");
 
-            resumeGameMenuEntry.Selected += OnCancel;
+            backMenuEntry.Selected += OnCancel;
             // Selecting any option row only moves the cursor to the next row. The values change
             // through left/right input in HandleInput.
             foreach (MenuEntry songSelect in Songs)
@@ -75,7 +75,7 @@ namespace MonsterWisp
                 MenuEntries.Add(effectsOnEntry);
             else
                 MenuEntries.Add(effectsOffEntry);
-            MenuEntries.Add(resumeGameMenuEntry);
+            MenuEntries.Add(backMenuEntry);
         }
 
         /// <summary>
@@ -161,10 +161,10 @@ namespace MonsterWisp
             }
 
             if ((input.IsButtonHeldDown(Buttons.LeftThumbstickRight, null) || input.IsButtonHeldDown(Buttons.DPadRight, null) || input.IsKeyHeldDown(Keys.Right, null)) && selectedEntry == 1)
-                buttonCount += 1;
-            else buttonCount = 0;
+                rightHeldCount += 1;
+            else rightHeldCount = 0;
             //level up in volume
-            if (buttonCount > 30 && buttonCount%5==0)
+            if (rightHeldCount > 30 && rightHeldCount%5==0)
                 
             {
                 MediaPlayer.Volume += 0.05f;
@@ -176,10 +176,10 @@ namespace MonsterWisp
                 
 
             if ((input.IsButtonHeldDown(Buttons.LeftThumbstickLeft, null) || input.IsButtonHeldDown(Buttons.DPadLeft, null) || input.IsKeyHeldDown(Keys.Left, null)) && selectedEntry == 1)
-                buttonCount2 += 1;
-            else buttonCount2 = 0;
+                leftHeldCount += 1;
+            else leftHeldCount = 0;
             //level down in volume
-            if ( buttonCount2 > 30 && buttonCount2%5==0)
+            if ( leftHeldCount > 30 && leftHeldCount%5==0)
             {
                 MediaPlayer.Volume -= 0.05f;
                 if (MediaPlayer.Volume < 0.0f)

@@ -196,7 +196,7 @@ public class GameplayTests
             GameplayScreen gameplay = game.Play(2);
             CircleObject tree = gameplay.Get<List<CircleObject>>("trees")[0];
             gameplay.Get<CircleObject>("player").MoveTo(690, 1700);
-            gameplay.Set("elapsedTime1", 0);
+            gameplay.Set("frameElapsedTime", 0);
             game.Keys(Keys.Right);
             game.Frames(1);
             Assert.InRange(tree.Direction, 2, 5);
