@@ -1248,8 +1248,8 @@ namespace MonsterWisp
 
                 for (int i = rescuees.Count - 1; i >= 0; i--)
                 {
-                    // Only resting wisps (Direction 0) can be picked up. !mixButtonPressed stops the
-                    // same press that just mixed a colour from also grabbing a wisp.
+                    // Only resting wisps (Direction 0) can be picked up. !mixButtonPressed stops
+                    // the same press that just mixed a colour from also grabbing a wisp.
                     if (player.Boundary.Collides(rescuees[i].Boundary) && rescuees[i].Direction == 0)
                         if ((input.IsNewButtonPress(Buttons.A, ControllingPlayer, out playerIndex) || input.IsNewKeyPress(Keys.Space, ControllingPlayer, out playerIndex)) && !mixButtonPressed)
                         {
@@ -1285,8 +1285,8 @@ namespace MonsterWisp
                         wisp.Boundary2.Center = wisp.Position;
                     }
                 }
-                // mixButtonPressed stays true for as long as presses keep arriving and is cleared on
-                // the first frame without one.
+                // mixButtonPressed stays true for as long as presses keep arriving and is cleared
+                // on the first frame without one.
                 if (input.IsNewButtonPress(Buttons.A, ControllingPlayer, out playerIndex) || input.IsNewKeyPress(Keys.Space, ControllingPlayer, out playerIndex))
                     {
                         if (wispSelect.isActive > 0 && !WispGoingHome)

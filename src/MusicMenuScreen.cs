@@ -21,8 +21,8 @@ namespace MonsterWisp
         private MenuEntry volumeEntry;
 
         /// <summary>
-        /// Count consecutive updates that Right (rightHeldCount) or Left (leftHeldCount) is held on the
-        /// volume row. They drive the auto-repeat below and reset to 0 as soon as the key is
+        /// Count consecutive updates that Right (rightHeldCount) or Left (leftHeldCount) is held on
+        /// the volume row. They drive the auto-repeat below and reset to 0 as soon as the key is
         /// released or another row is selected.
         /// </summary>
         int rightHeldCount = 0;
