@@ -48,6 +48,14 @@ namespace MonsterWisp
         }
 
         /// <summary>
+        /// Unload the credits' graphics content.
+        /// </summary>
+        public override void UnloadContent()
+        {
+            content.Unload();
+        }
+
+        /// <summary>
         /// Draws the animated background and the credits.
         /// </summary>
         public override void Draw(GameTime gameTime)

@@ -36,6 +36,11 @@ namespace MonsterWisp
             base.LoadContent();
         }
 
+        public override void UnloadContent()
+        {
+            content.Unload();
+        }
+
         public override void HandleInput(InputState input, GameTime gameTime)
         {
             PlayerIndex playerIndex;

@@ -48,6 +48,11 @@ namespace MonsterWisp
             base.LoadContent();
         }
 
+        public override void UnloadContent()
+        {
+            content.Unload();
+        }
+
         public override void HandleInput(InputState input, GameTime gameTime)
         {
             int count = ScreenManager.highScores.Count;

@@ -83,6 +83,11 @@ namespace MonsterWisp
             UpdateMenuEntryLocations();
 
         }
+
+        public override void UnloadContent()
+        {
+            content.Unload();
+        }
         /// <summary>
         /// When the player presses A, this is exectuted. 
         /// Save storage used to be on Start Screen... now it's on main menu

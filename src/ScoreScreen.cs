@@ -128,6 +128,14 @@ namespace MonsterWisp
 
             base.LoadContent();
         }
+
+        /// <summary>
+        /// Unload the star and the menu sound.
+        /// </summary>
+        public override void UnloadContent()
+        {
+            content.Unload();
+        }
         #endregion
 
         #region Handle Input
