@@ -615,8 +615,8 @@ namespace MonsterWisp
             {
                 Texture_tree = new Texture2D[1];
 
-                int number2 = random.Next(0, 3);
-                Texture_tree[0] = treeTextures[number2];
+                int treeIndex = random.Next(0, 3);
+                Texture_tree[0] = treeTextures[treeIndex];
 
                 TreeStart.X = Convert.ToSingle(treeMaze.Substring(i2, 4));
                 TreeStart.Y = Convert.ToSingle(treeMaze.Substring(i2 + 4, 4));
@@ -679,16 +679,16 @@ namespace MonsterWisp
                 ButterflyStart.X = Convert.ToSingle(butterflyMaze.Substring(i4, 4));
                 ButterflyStart.Y = Convert.ToSingle(butterflyMaze.Substring(i4 + 4, 4));
 
-                int number1 = random.Next(0, 4);
+                int butterflyColor = random.Next(0, 4);
 
-                Texture2D[] Texture2 = new Texture2D[4];
-                Texture2[0] = butterflyTextures[number1 * 4];
-                Texture2[1] = butterflyTextures[number1 * 4 + 1];
-                Texture2[2] = butterflyTextures[number1 * 4 + 2];
-                Texture2[3] = butterflyTextures[number1 * 4 + 3];
+                Texture2D[] butterflyFrames = new Texture2D[4];
+                butterflyFrames[0] = butterflyTextures[butterflyColor * 4];
+                butterflyFrames[1] = butterflyTextures[butterflyColor * 4 + 1];
+                butterflyFrames[2] = butterflyTextures[butterflyColor * 4 + 2];
+                butterflyFrames[3] = butterflyTextures[butterflyColor * 4 + 3];
                 CircleObject Butterfly = new CircleObject();
 
-                Butterfly.Initialize(Texture2, ButterflyStart, Color.White);
+                Butterfly.Initialize(butterflyFrames, ButterflyStart, Color.White);
                 // Butterflies notice the player within 150 beyond the sprite radius. Boundary2
                 // stays small and is the grab range.
                 Butterfly.Boundary.Radius += 150;
@@ -703,23 +703,23 @@ namespace MonsterWisp
                 BugStart.X = Convert.ToSingle(insectMaze.Substring(i5, 4));
                 BugStart.Y = Convert.ToSingle(insectMaze.Substring(i5 + 4, 4));
 
-                int number1 = random.Next(0, 3);
+                int bugColor = random.Next(0, 3);
 
-                Texture2D[] Texture2 = new Texture2D[11];
-                Texture2[0] = bugTextures[number1 * 11];
-                Texture2[1] = bugTextures[number1 * 11 + 1];
-                Texture2[2] = bugTextures[number1 * 11 + 2];
-                Texture2[3] = bugTextures[number1 * 11 + 3];
-                Texture2[4] = bugTextures[number1 * 11 + 4];
-                Texture2[5] = bugTextures[number1 * 11 + 5];
-                Texture2[6] = bugTextures[number1 * 11 + 6];
-                Texture2[7] = bugTextures[number1 * 11 + 7];
-                Texture2[8] = bugTextures[number1 * 11 + 8];
-                Texture2[9] = bugTextures[number1 * 11 + 9];
-                Texture2[10] = bugTextures[number1 * 11 + 10];
+                Texture2D[] bugFrames = new Texture2D[11];
+                bugFrames[0] = bugTextures[bugColor * 11];
+                bugFrames[1] = bugTextures[bugColor * 11 + 1];
+                bugFrames[2] = bugTextures[bugColor * 11 + 2];
+                bugFrames[3] = bugTextures[bugColor * 11 + 3];
+                bugFrames[4] = bugTextures[bugColor * 11 + 4];
+                bugFrames[5] = bugTextures[bugColor * 11 + 5];
+                bugFrames[6] = bugTextures[bugColor * 11 + 6];
+                bugFrames[7] = bugTextures[bugColor * 11 + 7];
+                bugFrames[8] = bugTextures[bugColor * 11 + 8];
+                bugFrames[9] = bugTextures[bugColor * 11 + 9];
+                bugFrames[10] = bugTextures[bugColor * 11 + 10];
                 CircleObject Bug = new CircleObject();
 
-                Bug.Initialize(Texture2, BugStart, Color.White);
+                Bug.Initialize(bugFrames, BugStart, Color.White);
                 Bug.Boundary.Radius += 30;
                 Bug.Boundary2.Radius += 10;
 
