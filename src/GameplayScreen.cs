@@ -1305,10 +1305,10 @@ namespace MonsterWisp
                                 bc.Radius = 200f;
 
                                 // These are the objects we are checking for collisions
-                                Flower collider1 = new Flower();
+                                Flower collider = new Flower();
                                 // A zero startPoint marks "no vine chosen". This assumes no real
                                 // flower is ever placed at the world origin.
-                                collider1.startPoint = Vector2.Zero;
+                                collider.startPoint = Vector2.Zero;
 
                                 float minDistance = 200;
                                 foreach (Flower f in flowers)
@@ -1324,14 +1324,14 @@ namespace MonsterWisp
                                         {
                                             if ((player.Position - f.tipBoundingCircle.Center).Length() < minDistance)
                                             {
-                                                collider1 = f;
+                                                collider = f;
                                                 minDistance = (player.Position - f.tipBoundingCircle.Center).Length();
                                             }
                                         }
                                     }
 
                                 }
-                                if (collider1.startPoint == Vector2.Zero)
+                                if (collider.startPoint == Vector2.Zero)
                                 {
 
                                     // Now we check if we hit anything
@@ -1343,30 +1343,30 @@ namespace MonsterWisp
                                         {
                                             if ((player.Position - f.tipBoundingCircle.Center).Length() < minDistance)
                                             {
-                                                collider1 = f;
+                                                collider = f;
                                                 minDistance = (player.Position - f.tipBoundingCircle.Center).Length();
                                             }
                                         }
                                     }
                                 }
                                 // If we hit anything, mix the colours of the wisp and the flower
-                                if (followers[number].colorCode != "000" && collider1.startPoint != Vector2.Zero)
+                                if (followers[number].colorCode != "000" && collider.startPoint != Vector2.Zero)
                                 {
-                                    int flower1 = 0;
-                                    int flower2 = 0;
-                                    int flower3 = 0;
+                                    int flowerRed = 0;
+                                    int flowerYellow = 0;
+                                    int flowerBlue = 0;
 
-                                    int wisp1 = 0;
-                                    int wisp2 = 0;
-                                    int wisp3 = 0;
-                                    flower1 = Convert.ToInt16(collider1.colorCode.Substring(0, 1));
-                                    flower2 = Convert.ToInt16(collider1.colorCode.Substring(1, 1));
-                                    flower3 = Convert.ToInt16(collider1.colorCode.Substring(2, 1));
+                                    int wispRed = 0;
+                                    int wispYellow = 0;
+                                    int wispBlue = 0;
+                                    flowerRed = Convert.ToInt16(collider.colorCode.Substring(0, 1));
+                                    flowerYellow = Convert.ToInt16(collider.colorCode.Substring(1, 1));
+                                    flowerBlue = Convert.ToInt16(collider.colorCode.Substring(2, 1));
 
 
-                                    wisp1 = Convert.ToInt16(followers[number].colorCode.Substring(0, 1));
-                                    wisp2 = Convert.ToInt16(followers[number].colorCode.Substring(1, 1));
-                                    wisp3 = Convert.ToInt16(followers[number].colorCode.Substring(2, 1));
+                                    wispRed = Convert.ToInt16(followers[number].colorCode.Substring(0, 1));
+                                    wispYellow = Convert.ToInt16(followers[number].colorCode.Substring(1, 1));
+                                    wispBlue = Convert.ToInt16(followers[number].colorCode.Substring(2, 1));
 
                                     followers[number].Color = Color.White;
                                     followers[number].colorCode = "000";
@@ -1385,15 +1385,15 @@ namespace MonsterWisp
                                     // on an orange vine "110" gives "010", yellow. A wisp whose
                                     // code matches the vine gives "000", which hits the default
                                     // case and opens the vine.
-                                    int flow1 = (wisp1 + flower1) % 2;
-                                    int flow2 = (wisp2 + flower2) % 2;
-                                    int flow3 = (wisp3 + flower3) % 2;
+                                    int flowRed = (wispRed + flowerRed) % 2;
+                                    int flowYellow = (wispYellow + flowerYellow) % 2;
+                                    int flowBlue = (wispBlue + flowerBlue) % 2;
 
-                                    string flowcolor = flow1.ToString() + flow2.ToString() + flow3.ToString();
+                                    string flowcolor = flowRed.ToString() + flowYellow.ToString() + flowBlue.ToString();
 
                                     foreach (Flower f in flowers)
                                     {
-                                        if (f.flowerNumber == collider1.flowerNumber)
+                                        if (f.flowerNumber == collider.flowerNumber)
                                         {
                                             switch (flowcolor)
                                             {
