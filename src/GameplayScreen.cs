@@ -987,7 +987,7 @@ namespace MonsterWisp
                     {
                         if (player.Boundary.Collides(butterflies[numbutter].Boundary))
                             if (CapturedWisp(-(numbutter + 1), butterflies[numbutter]) == 100)
-                                if (CapturedWisp())
+                                if (IsLeadingWisp())
                                 {
                                     // A butterfly near the player with no wisp steers toward the
                                     // trail point 14 steps back, where follower slot 1 walks.
@@ -1488,34 +1488,34 @@ namespace MonsterWisp
                     }
 
                     //Butterfly AI
-                    for (int den = 0; den < butterflies.Count; den++)
+                    for (int numbutter = 0; numbutter < butterflies.Count; numbutter++)
                     {
-                        if (player.Boundary.Collides(butterflies[den].Boundary))
-                            if (!CapturedWisp())
+                        if (player.Boundary.Collides(butterflies[numbutter].Boundary))
+                            if (!IsLeadingWisp())
                             {
-                                butterflies[den].Direction = (float)(Math.Atan2(-(player.Position - butterflies[den].Position).X, (player.Position - butterflies[den].Position).Y));
-                                if (butterflies[den].isActive <= 0)
-                                    butterflies[den].isActive = 24;
+                                butterflies[numbutter].Direction = (float)(Math.Atan2(-(player.Position - butterflies[numbutter].Position).X, (player.Position - butterflies[numbutter].Position).Y));
+                                if (butterflies[numbutter].isActive <= 0)
+                                    butterflies[numbutter].isActive = 24;
                             }
-                        int number = CapturedWisp(-(den + 1), butterflies[den]);
+                        int number = CapturedWisp(-(numbutter + 1), butterflies[numbutter]);
                         if (number == 100)
                         {
                             for (int k1 = followers.Count - 1; k1 >= 0; k1--)
                             {
-                                if (followers[k1].Boundary.Collides(butterflies[den].Boundary2) && followers[k1].Direction > 0)
+                                if (followers[k1].Boundary.Collides(butterflies[numbutter].Boundary2) && followers[k1].Direction > 0)
                                 {
                                     foreach (CircleObject wisp in followers)
                                     {
                                         if (wisp.Direction > followers[k1].Direction)
                                             wisp.Direction--;
                                     }
-                                    butterflies[den].Destination = home.Position;
+                                    butterflies[numbutter].Destination = home.Position;
                                     // A wisp's Direction encodes who holds it. 1 to 6 is a
                                     // follower slot behind the player, 0 is a wisp resting on the
                                     // ground, -(n + 1) means butterfly n carries it, and -(n +
                                     // 100) means bug n carries it. Every removal below has to keep
                                     // this encoding in step with the list indices.
-                                    followers[k1].Direction = -(den + 1);
+                                    followers[k1].Direction = -(numbutter + 1);
                                     SoundEffectManager(wispSnatch, gameTime);
                                     break;
                                 }
@@ -1523,10 +1523,10 @@ namespace MonsterWisp
                         }
                         else
                         {
-                            Matrix rotation = Matrix.CreateRotationZ(butterflies[den].Direction);
+                            Matrix rotation = Matrix.CreateRotationZ(butterflies[numbutter].Direction);
                             // The carried wisp is held 48 units ahead of the butterfly along its
                             // heading, so it stays in contact for the next CapturedWisp lookup.
-                            followers[number].Position = butterflies[den].Position + Vector2.Transform(new Vector2(0, -48), rotation);
+                            followers[number].Position = butterflies[numbutter].Position + Vector2.Transform(new Vector2(0, -48), rotation);
                             followers[number].Boundary.Center = followers[number].Position;
                             followers[number].Boundary2.Center = followers[number].Position;
                         }
@@ -1580,7 +1580,7 @@ namespace MonsterWisp
                             // compares raw angles, so it does not wrap at ±π.
                             if (player.Direction < (float)(Math.PI / 2) + (float)(Math.Atan2(-(player.Position - bugs[bugnum].Position).X, (player.Position - bugs[bugnum].Position).Y)) && player.Direction > -(float)(Math.PI / 2) + (float)(Math.Atan2(-(player.Position - bugs[bugnum].Position).X, (player.Position - bugs[bugnum].Position).Y)))
                                 bugs[bugnum].Direction = (float)(Math.Atan2(-(player.Position - bugs[bugnum].Position).X, (player.Position - bugs[bugnum].Position).Y));
-                            if (CapturedWisp() && CapturedWisp(-(bugnum + 100), bugs[bugnum]) == 100)
+                            if (IsLeadingWisp() && CapturedWisp(-(bugnum + 100), bugs[bugnum]) == 100)
                                 bugs[bugnum].Direction = (float)Math.Atan2((playerTrail[Math.Max(0, playerTrail.Count - 14)] - bugs[bugnum].Position).X, -(playerTrail[Math.Max(0, playerTrail.Count - 14)] - bugs[bugnum].Position).Y);
                             bugs[bugnum].isActive = 2;
                             if (bugs[bugnum].Frame < 8) bugs[bugnum].Frame = 8;
@@ -1908,7 +1908,7 @@ namespace MonsterWisp
         /// <summary>
         /// Checks if the player is leading any wisp
         /// </summary>
-        public bool CapturedWisp()
+        public bool IsLeadingWisp()
         {
             bool isLeading = false;
             for (int k1 = 0; k1 < followers.Count; k1++)
